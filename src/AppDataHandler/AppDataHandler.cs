@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Threading;
 using System.Xml;
-using BugsHandler;
 using EncDecHandler;
 using CommonInterfaces;
 using ClientInterfaces;
@@ -24,7 +23,7 @@ namespace CyreZo
 		private BespokeApps customApps = null;
 		private StdApps stdApps = null;
 		private SearchNetwork mncmccMapper = null;
-		private BugsHandler.BugsHandler bugHandler = null;
+		private BugsHandler bugHandler = null;
 		private ZMContactsHandler contHandler = null;		
 		private ProfPriorities colPriorities = null;
 		//
@@ -304,7 +303,7 @@ namespace CyreZo
 		private AppDataHandler()
 		{
 			this.dataPath = "";
-			this.bugHandler = BugsHandler.BugsHandler.Instance;
+			this.bugHandler = BugsHandler.Instance;
 		}
 
 		/// <summary>

@@ -1,0 +1,5 @@
+namespace ClientInterfaces
+{
+	public enum ZMEdition { ZMEnterprise }
+	public enum OEMCard { None }
+}
