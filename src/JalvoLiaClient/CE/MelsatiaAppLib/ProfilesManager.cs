@@ -567,8 +567,8 @@ namespace CyreZo
                 try
                 {
                     xn = xdoc.SelectSingleNode("//Profile[@Bearer='" + strBearer + "']");
-                    strType = strProfile.Substring(0, strProfile.LastIndexOf("\\" + strBearer + "\\"));
-                    strType = strType.Substring(strType.LastIndexOf(@"\") + 1, strType.Length - (strType.LastIndexOf(@"\") + 1));
+                    strType = strProfile.Substring(0, strProfile.LastIndexOf(Path.DirectorySeparatorChar + strBearer + Path.DirectorySeparatorChar));
+                    strType = strType.Substring(strType.LastIndexOf(Path.DirectorySeparatorChar) + 1, strType.Length - (strType.LastIndexOf(Path.DirectorySeparatorChar) + 1));
                     if (xn != null)
                     {
                         xn.Attributes["Bearer"].Value = strBearer;
