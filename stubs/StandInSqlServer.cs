@@ -16,6 +16,7 @@ namespace Stubs
 	{
 		private const byte TDS_SQLBATCH = 0x01, TDS_REPLY = 0x04, TDS_LOGIN7 = 0x10, TDS_PRELOGIN = 0x12;
 		private const int PACKET_SIZE = 4096;
+		private const string strServer = "StandInSqlServer";
 		private readonly string folder;
 		private readonly TcpListener listener;
 
@@ -124,7 +125,6 @@ namespace Stubs
 
 		private static byte[] loginReply()
 		{
-			const string strServer = "StandInSqlServer";
 			MemoryStream reply = new MemoryStream();
 			BinaryWriter writer = new BinaryWriter(reply);
 			writer.Write((byte)0xAD); // LOGINACK
@@ -186,7 +186,6 @@ namespace Stubs
 
 		private static void writeError(BinaryWriter writer, int number, string strMessage)
 		{
-			const string strServer = "StandInSqlServer";
 			writer.Write((byte)0xAA); // ERROR
 			writer.Write((ushort)(4 + 1 + 1 + 2 + strMessage.Length * 2 + 1 + strServer.Length * 2 + 1 + 4));
 			writer.Write(number);
