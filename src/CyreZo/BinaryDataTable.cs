@@ -165,7 +165,9 @@ namespace CyreZo
             {
                 objBF = new BinaryFormatter();
                 objSW = new StreamWriter(strPath);
-                objBF.Serialize(objSW.BaseStream, objBDT);
+                Stream objStream = blnEncrypt ? new CryptoStream(objSW.BaseStream, Aes.Create().CreateEncryptor(m_bytarrKey, m_bytarrIV), CryptoStreamMode.Write) : objSW.BaseStream;
+                objBF.Serialize(objStream, objBDT);
+                (objStream as CryptoStream)?.FlushFinalBlock(); //--Write the final block before the file is closed.
             }
             catch (Exception objException)
             {
@@ -185,7 +187,8 @@ namespace CyreZo
             {
                 objBF = new BinaryFormatter();
                 objSR = new StreamReader(strPath);
-                objBDT = (BinaryDataTable)objBF.Deserialize(objSR.BaseStream);
+                Stream objStream = blnDecrypt ? new CryptoStream(objSR.BaseStream, Aes.Create().CreateDecryptor(m_bytarrKey, m_bytarrIV), CryptoStreamMode.Read) : objSR.BaseStream;
+                objBDT = (BinaryDataTable)objBF.Deserialize(objStream);
             }
             catch (Exception objException)
             {

@@ -51,10 +51,19 @@ namespace CyreZo.Tests
 		}
 
 		[Fact]
-		public void KeysNeedAnInitVectorOfSixteenCharacters()
+		public void KeysNeedAnInitVectorOfSixteenCharactersAndEncryptSavedTables()
 		{
 			BinaryDataTable.initSecurity("0123456789abcdef", "salt", "secret");
 			Assert.Throws<ApplicationException>(() => BinaryDataTable.initSecurity("0123456789", "salt", "secret"));
+
+			string file = Path.Combine(folder, "Secret.bdt");
+			BinaryDataTable table = new BinaryDataTable();
+			table.Columns.Add("Location");
+			table.Rows.Add("Frankfurt Lobby");
+			BinaryDataTable.Save(table, file, true);
+			Assert.DoesNotContain("Frankfurt Lobby", File.ReadAllText(file));
+			Assert.Equal("Frankfurt Lobby", BinaryDataTable.Load(file, true).Rows[0]["Location"]);
+			Assert.Throws<ApplicationException>(() => BinaryDataTable.Load(file, false));
 		}
 
 		[Fact]
