@@ -186,6 +186,7 @@ namespace CyreZo
             try
             {
                 objBF = new BinaryFormatter();
+                objBF.Binder = new DataFileBinder();
                 objSR = new StreamReader(strPath);
                 Stream objStream = blnDecrypt ? new CryptoStream(objSR.BaseStream, Aes.Create().CreateDecryptor(m_bytarrKey, m_bytarrIV), CryptoStreamMode.Read) : objSR.BaseStream;
                 objBDT = (BinaryDataTable)objBF.Deserialize(objStream);

@@ -58,6 +58,7 @@ namespace CyreZo
                 if (File.Exists(Path.Combine(pathOfData,"Contacts.zbn")))
                 {
                     objBinFormatter = new BinaryFormatter();
+                    objBinFormatter.Binder = new DataFileBinder();
                     objStream = new FileStream(Path.Combine(pathOfData,"Contacts.zbn"), FileMode.Open, FileAccess.Read, FileShare.None);
                     colContacts = (Contacts)objBinFormatter.Deserialize(objStream);
                 }

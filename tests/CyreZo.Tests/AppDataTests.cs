@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using CommonInterfaces;
 using Xunit;
 
@@ -49,6 +52,9 @@ namespace CyreZo.Tests
 			Assert.Equal("ann@example.org", next.ZMPreferences.MelsatiaPreferences.EmailAddress);
 			File.Delete(Path.Combine(Folder, "UserCred.zbn"));
 			Assert.Equal("ApplicationException", Record.Exception(() => NextStart().ZMPreferences).GetType().Name);
+			using (FileStream file = File.Create(Path.Combine(Folder, "Prefs.zbn")))
+				new BinaryFormatter().Serialize(file, new Hashtable());
+			Assert.IsType<SerializationException>(Record.Exception(() => NextStart().ZMPreferences).InnerException.InnerException);
 		}
 
 		[Fact]
@@ -123,6 +129,9 @@ namespace CyreZo.Tests
 			dynamic next = NextStart();
 			Assert.Equal(2, next.ContactsHandler.CyreZoContacts.Count);
 			Assert.Equal("+445678", next.ContactsHandler.CyreZoContacts[1].Number);
+			Data.ContactsHandler.CyreZoContacts.Add(new Version(1, 0));
+			Data.UpdateContacts();
+			Assert.Equal(0, NextStart().ContactsHandler.CyreZoContacts.Count);
 		}
 
 		[Fact]

@@ -64,6 +64,10 @@ namespace CyreZo.Tests
 			Assert.DoesNotContain("Frankfurt Lobby", File.ReadAllText(file));
 			Assert.Equal("Frankfurt Lobby", BinaryDataTable.Load(file, true).Rows[0]["Location"]);
 			Assert.Throws<ApplicationException>(() => BinaryDataTable.Load(file, false));
+			table.Columns.Add("Since", typeof(object));
+			table.Rows.Add("Oregon Lobby", new Version(1, 0));
+			BinaryDataTable.Save(table, file, false);
+			Assert.Throws<ApplicationException>(() => BinaryDataTable.Load(file, false));
 		}
 
 		[Fact]

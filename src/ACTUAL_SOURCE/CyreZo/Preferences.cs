@@ -82,6 +82,7 @@ namespace CyreZo
 			try
 			{				
 				bFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+				bFormatter.Binder = new DataFileBinder();
 				prefilePath = System.IO.Path.Combine(pathOfData, "Prefs.zbn");
 				sZbnPrefs = new System.IO.FileStream(prefilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.None);
 
@@ -90,6 +91,7 @@ namespace CyreZo
 
 				string credfilepath = System.IO.Path.Combine(pathOfData, "UserCred.zbn");
 				bFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+				bFormatter.Binder = new DataFileBinder();
 				sZbnPrefs = new System.IO.FileStream(credfilepath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.None);
 				ucCurValue = (UserCredentials)bFormatter.Deserialize(sZbnPrefs);
 
@@ -242,6 +244,7 @@ namespace CyreZo
 				System.Runtime.Serialization.IFormatter bFormatter;
 
 				bFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+				bFormatter.Binder = new DataFileBinder();
 				string wifiprefilePath = "";
 				wifiprefilePath = System.IO.Path.Combine(pathOfData, "TKitPrefs.zbn");
 				sZbnWiFiPrefs = new System.IO.FileStream(wifiprefilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.None);
@@ -436,6 +439,7 @@ namespace CyreZo
 			try
 			{
 				bFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+				bFormatter.Binder = new DataFileBinder();
 				sZbnPreference = new System.IO.FileStream(System.IO.Path.Combine(pathOfData, "ProfOrder.zbn"), System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.None);
 				oData = (ProfPriorities)bFormatter.Deserialize(sZbnPreference);
 
