@@ -420,7 +420,8 @@ namespace CyreZo
 			try
 			{
 				Monitor.Enter(this);
-				this.closeGUIDataFile();
+				if (this.m_xdocData != null)
+					this.closeGUIDataFile();
 				if (this.contHandler != null)
 					this.contHandler.Cleanup();
 				if (this.stdApps != null)
@@ -638,11 +639,13 @@ namespace CyreZo
 		public string ReadKey(string strKey)
 		{
 			string strData = "";
+			if (this.m_xdocData == null)
+				return strData;
 			try
 			{
 				Monitor.Enter(this.m_xdocData);
 				if (this.m_xdocData != null)
-					strData = this.m_xdocData.SelectSingleNode("//Key[@Id='" + strKey + "']").Attributes["Value"].Value; 
+					strData = this.m_xdocData.SelectSingleNode("//Key[@Id='" + strKey + "']")?.Attributes["Value"].Value ?? strData; 
 			}
 			catch (Exception e)
 			{

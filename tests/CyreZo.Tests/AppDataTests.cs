@@ -141,6 +141,7 @@ namespace CyreZo.Tests
 			Data.WriteKey("Language", "en");
 			Data.WriteKey("Skin", "Green");
 			Assert.Equal("Green", Data.ReadKey("Skin"));
+			Assert.Equal("", Data.ReadKey("Volume"));
 			Data.UpdateGUIDataFile();
 
 			dynamic next = NextStart();
@@ -161,6 +162,10 @@ namespace CyreZo.Tests
 			Assert.Throws<ZMException>(() => Data.UpdateZMToolkitPreferences());
 			Assert.Empty(Data.BespokeApplications);
 			Assert.Empty(Data.StandardApplications);
+			Assert.Equal("", Data.ReadKey("Skin"));
+			Data.BespokeApplications.Add(new BespokeAppConfig("Maps", "/usr/bin/maps", false, true));
+			Data.CloseApplicationData();
+			Assert.Empty(Data.BespokeApplications);
 			Data.PathOfData = Folder;
 			Assert.Equal("Blue", Data.ReadKey("Skin"));
 			Assert.False(Data.ZMPreferences.MelsatiaPreferences.AlwaysOnTop);
