@@ -110,6 +110,7 @@ namespace CyreZo.Tests
 				order.Add(name, new ProfPriority { ProfileName = name, ProfileNo = order.Count + 1 });
 			order.Remove("Home");
 			Assert.Equal(2, order.GetMaxOrder());
+			Assert.True(order.Contains(order["Cafe"]));
 			Data.UpdateWLANOrderedProfiles();
 
 			dynamic next = NextStart();

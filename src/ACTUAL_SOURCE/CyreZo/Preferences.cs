@@ -378,7 +378,7 @@ namespace CyreZo
 
 		public bool Contains (ProfPriority curValue)
 		{
-			return base.Contains (curValue);
+			return base.ContainsValue (curValue);
 		}
 
 		public bool ContainsKey(string key)
