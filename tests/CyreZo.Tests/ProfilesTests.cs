@@ -94,10 +94,14 @@ namespace CyreZo.Tests
 			Assert.Equal(hotspot, profiles.getStdProfile("WLAN", out strType));
 			Assert.Equal(ProfilesManager.STR_PREDEF_FOLDER, strType);
 			profiles.unsetStdProfile("GSM", operatorProfile);
+			profiles.unsetStdProfile("WLAN", hotspot);
+			Assert.False(profiles.IsSSIDPreDefined("HOTSPOT", false, typeof(Profile)));
 			profiles.deleteFromStdProfile("WLAN");
 			profiles.loadStandardProfiles();
 			Assert.Equal("", profiles.getStdProfile("GSM"));
 			Assert.Null(profiles.getStandardProfilesDoc().SelectSingleNode("//Profile[@Bearer='WLAN']"));
+			File.Delete(Path.Combine(Folder, "StdProfiles.xml"));
+			Assert.Throws<ApplicationException>(() => profiles.loadStandardProfiles());
 		}
 	}
 }

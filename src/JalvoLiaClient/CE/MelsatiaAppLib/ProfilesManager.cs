@@ -461,7 +461,7 @@ namespace CyreZo
             {
                 this.loadStandardProfiles();
                 xdoc = m_xdocStdProfiles;
-                XmlNodeList xnlNodes = xdoc.SelectNodes("//Profile[@Bearer='WLAN']");
+                XmlNodeList xnlNodes = xdoc.SelectNodes("//Profile[@Bearer='WLAN' and @Path!='']");
                 for (int iCtr = 0; iCtr < xnlNodes.Count; iCtr++)
                 {
                     string strFile = xnlNodes[iCtr].Attributes["Path"].Value;
@@ -491,7 +491,10 @@ namespace CyreZo
                 m_xdocStdProfiles.XmlResolver = null;
                 m_xdocStdProfiles.Load(strPath);
             }
-            catch{}
+            catch(Exception e)
+            {
+                throw new ApplicationException("Unable to load standard profiles.", e);
+            }
 			finally
 			{
 				Monitor.Exit(this);
