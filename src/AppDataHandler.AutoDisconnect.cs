@@ -21,7 +21,7 @@ namespace CyreZo
 		{
 			try
 			{
-				FileStream fs =new FileStream(path,FileMode.Open);
+				FileStream fs =new FileStream(path,FileMode.Open,FileAccess.Read);
 				StreamReader sr=new StreamReader(fs,Encoding.UTF8);
 				string str=sr.ReadToEnd();
 				sr.Close();
