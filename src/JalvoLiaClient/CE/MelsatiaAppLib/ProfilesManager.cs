@@ -11,7 +11,6 @@ namespace CyreZo
 
     public class ProfilesManager
     {
-        private string props = "";
         private ProfilesManager()
         {
             m_strPath = "";
@@ -49,9 +48,6 @@ namespace CyreZo
         /// </summary>
         public void SaveProfile(string strPath,Profile objProfile,bool blnIsNew)
         {
-            XmlTextWriter xtw = null;
-            XmlSerializer xsSerializer = null;
-
             try
             {
                 if (blnIsNew)
@@ -72,12 +68,11 @@ namespace CyreZo
         public Profile LoadProfile(string strPath, Type objType)
         {
             XmlTextReader xtr = null;
-            XmlSerializer xsSerializer = null;
             Profile objProfile = null;
 
             try
             {
-                objProfile =(Profile) objEncDecHandler.DeSerializeProfile(strPath);
+                objProfile = objEncDecHandler.DeSerializeProfile(strPath);
             }
             catch(Exception e)
             {
@@ -399,7 +394,6 @@ namespace CyreZo
         public void setLocationProfile(Locations enLocation, string strId, string strBearer, string strProfile, bool blnIsDefault)
         {
             XmlDocument xDoc = getLocationProfilesDoc();
-            XmlNode xnNewProfile;
             XmlNode xnNode;
 
             xnNode = xDoc.SelectSingleNode("//Location[@LocId='"+ enLocation.ToString() + "']/Profile[@PId='"+ strId +"']");
@@ -413,7 +407,6 @@ namespace CyreZo
         public void setDefaultLocationProfile(Locations enLocation, string strId, bool blnIsDefault)
         {
             XmlDocument xDoc = getLocationProfilesDoc();
-            XmlNode xnNewProfile;
             XmlNode xnNode;
 
             xnNode = xDoc.SelectSingleNode("//Location[@LocId='"+ enLocation.ToString() + "']/Profile[@PId='"+ strId +"']");
@@ -437,7 +430,6 @@ namespace CyreZo
             XmlDocument xdoc = null;
             bool blnPreDefined = false;
             
-            xdoc = null;
             if (blnInLocProfiles)
             {
                 this.loadLocationProfiles();
@@ -468,7 +460,7 @@ namespace CyreZo
                     xdocStp = new XmlDocument();
                     xdocStp.XmlResolver = null;
                     xdocStp.Load(strFile);
-                    string strProfSSID = xdocStp.SelectSingleNode("//GeneralInformation/SSID").InnerText;;
+                    string strProfSSID = xdocStp.SelectSingleNode("//GeneralInformation/SSID").InnerText;
                     if (strProfSSID.ToUpper() == strSSID)
                     {
                         blnPreDefined = true;
