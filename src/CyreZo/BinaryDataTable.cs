@@ -17,7 +17,7 @@ namespace CyreZo
     public class BinaryDataTable : DataTable, ISerializable
     {
         private const int INT_ITERATIONS = 2;
-        private const string STR_DEFAULT_SYMM_ALGORITHM = "SHA1"; //--PasswordDeriveBytes uses "SHA1" by default
+        private const string STR_DEFAULT_HASH_ALGORITHM = "SHA1"; //--PasswordDeriveBytes uses "SHA1" by default
         private const int INT_KEYSIZE=128;
         private static byte[] m_bytarrKey;
         private static byte[] m_bytarrIV;
@@ -66,7 +66,7 @@ namespace CyreZo
             bytarrIV = strToByteArray(strInitVector);
             byte[] bytarrSaltValue = strToByteArray(strSaltValue);
             byte[] bytarrKey;
-            PasswordDeriveBytes objKey = new PasswordDeriveBytes(strSource, bytarrSaltValue, STR_DEFAULT_SYMM_ALGORITHM, INT_ITERATIONS);
+            PasswordDeriveBytes objKey = new PasswordDeriveBytes(strSource, bytarrSaltValue, STR_DEFAULT_HASH_ALGORITHM, INT_ITERATIONS);
             bytarrKey = objKey.GetBytes(INT_KEYSIZE / 8);
             return bytarrKey;
         }
@@ -112,12 +112,9 @@ namespace CyreZo
         public BinaryDataTable(string strName) : base(strName) { }
         protected BinaryDataTable(SerializationInfo info, StreamingContext context) : base()
         {
-            var columns = new ArrayList();
-            var types = new ArrayList();
-            var rows = new ArrayList(); //--To hold the rows.
-            columns = (ArrayList)info.GetValue("BDTCLMN", typeof(ArrayList));
-            types = (ArrayList)info.GetValue("BDTCLMT", typeof(ArrayList));
-            rows = (ArrayList)info.GetValue("BDTR", typeof(ArrayList));
+            ArrayList columns = (ArrayList)info.GetValue("BDTCLMN", typeof(ArrayList));
+            ArrayList types = (ArrayList)info.GetValue("BDTCLMT", typeof(ArrayList));
+            ArrayList rows = (ArrayList)info.GetValue("BDTR", typeof(ArrayList)); //--To hold the rows.
             for (int i = 0; i < columns.Count; i++)
             {    //--Add columns to datatable.
                 this.Columns.Add(columns[i].ToString(), Type.GetType(types[i].ToString()));
