@@ -68,7 +68,7 @@ namespace  CyreZo
         {
             StdAppConfig objAppArg = this.GetItem(objApp.strAppKey);
             if (objAppArg == null)
-                return (this.List.Add((Object)objApp));
+                return this.List.Add(objApp);
             else
                 return -1;
         }
