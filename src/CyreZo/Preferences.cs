@@ -237,7 +237,7 @@ namespace CyreZo
 		internal static ToolkitPreferences LoadData(string pathOfData)
 		{
 			ToolkitPreferences objPrefs = new ToolkitPreferences();
-			System.IO.Stream sZbnWiFiPrefs = null;
+			System.IO.Stream sZbnTKitPrefs = null;
 
 			try
 			{
@@ -245,11 +245,10 @@ namespace CyreZo
 
 				bFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 				bFormatter.Binder = new DataFileBinder();
-				string wifiprefilePath = "";
-				wifiprefilePath = System.IO.Path.Combine(pathOfData, "TKitPrefs.zbn");
-				sZbnWiFiPrefs = new System.IO.FileStream(wifiprefilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.None);
+				string tkitprefilePath = System.IO.Path.Combine(pathOfData, "TKitPrefs.zbn");
+				sZbnTKitPrefs = new System.IO.FileStream(tkitprefilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.None);
 
-				objPrefs = (ToolkitPreferences)bFormatter.Deserialize(sZbnWiFiPrefs);
+				objPrefs = (ToolkitPreferences)bFormatter.Deserialize(sZbnTKitPrefs);
 
 			}
 			catch (Exception ex)
@@ -258,8 +257,8 @@ namespace CyreZo
 			}
 			finally
 			{
-				if (sZbnWiFiPrefs != null)
-					sZbnWiFiPrefs.Close();
+				if (sZbnTKitPrefs != null)
+					sZbnTKitPrefs.Close();
 			}
 
 			return objPrefs;
@@ -273,9 +272,8 @@ namespace CyreZo
 			try
 			{
 				serialFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-				string wifiprefilePath = "";
-				wifiprefilePath = System.IO.Path.Combine(pathOfData, "TKitPrefs.zbn");
-				sZbnPrefs = new System.IO.FileStream(wifiprefilePath, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.None);
+				string tkitprefilePath = System.IO.Path.Combine(pathOfData, "TKitPrefs.zbn");
+				sZbnPrefs = new System.IO.FileStream(tkitprefilePath, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.None);
 				serialFormatter.Serialize(sZbnPrefs, objPrefs);
 			}
 			catch (System.Exception exc)
