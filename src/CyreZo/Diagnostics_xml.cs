@@ -89,7 +89,7 @@ namespace CyreZo
 					else
 					{
 						((WLANServiceInfo)Services).SSID = "";
-						((WLANServiceInfo)Services).SignalStrength = 0; //none
+						((WLANServiceInfo)Services).SignalStrength = CommonInterfaces.SignalStrengthType.None;
 					}
 					((WLANServiceInfo)Services).Profile = devPlugin.ProfileName;
 					break;
