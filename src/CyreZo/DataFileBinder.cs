@@ -17,6 +17,8 @@ namespace CyreZo
             typeof(ProfPriorities), typeof(ProfPriority), typeof(Comparer), typeof(CompareInfo),
             typeof(Contacts), typeof(Contact),
             typeof(BinaryDataTable), typeof(ArrayList), typeof(Guid), typeof(DateTimeOffset),
+            typeof(SortedList).Assembly.GetType("System.Collections.SortedList+KeyList"), //--Kept by a list whose Keys were read.
+            typeof(SortedList).Assembly.GetType("System.Collections.SortedList+ValueList"), //--Kept by a list whose Values were read.
             typeof(object).Assembly.GetType("System.UnitySerializationHolder") //--Holds DBNull.
         };
 

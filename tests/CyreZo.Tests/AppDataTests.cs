@@ -111,6 +111,7 @@ namespace CyreZo.Tests
 			order.Remove("Home");
 			Assert.Equal(2, order.GetMaxOrder());
 			Assert.True(order.Contains(order["Cafe"]));
+			Assert.Equal(2, order.Keys.Count); //--A screen that lists the order reads Keys.
 			Data.UpdateWLANOrderedProfiles();
 
 			dynamic next = NextStart();
